@@ -301,9 +301,9 @@ public class Hooks
 
         if (type == AbstractPhysicalObject.AbstractObjectType.DataPearl || type == AbstractPhysicalObject.AbstractObjectType.PebblesPearl)
         {
-            // Without key-item randomization the roll is 0..1, so halcyon and spearmaster pearls
-            // only appear when the option is on.
-            switch (Random.Range(0, 4 - (Plugin.LaOptiona.KeyItemRandom.Value ? 0 : 2)))
+            // Without key-item randomization or MSC the roll is 0..1, so halcyon and spearmaster
+            // pearls only appear when the option and MSC are on.
+            switch (Random.Range(0, 4 - (Plugin.LaOptiona.KeyItemRandom.Value && ModManager.MSC ? 0 : 2)))
             {
                 case 0:
                     return new DataPearl.AbstractDataPearl(world, AbstractPhysicalObject.AbstractObjectType.DataPearl, null, position, world.game.GetNewID(), -1, -1, null, Plugin.LaOptiona.KeyItemRandom.Value ? new DataPearl.AbstractDataPearl.DataPearlType(RandomPearls[Random.Range(0, RandomPearls.Count)], false) : DataPearl.AbstractDataPearl.DataPearlType.Misc)

@@ -76,5 +76,8 @@ public class RoomTests
                 else Assert.Equal((expected, type), (apo.GetType(), apo.type));
             }
         }
+        // No MSC pearls without MSC.
+        Mod.Session();
+        Assert.All(Enumerable.Range(0, 50).Select(_ => Hooks.GetCorrectAPO(ObjectType.DataPearl, Mod.World, new(3, 4, 5))), p => Assert.Contains($"{p.type} {p.GetType().Name}", "DataPearl AbstractDataPearl PebblesPearl AbstractPebblesPearl"));
     }
 }
