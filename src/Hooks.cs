@@ -75,7 +75,7 @@ public class Hooks
         }
         // The key story items join the pool only when key items are randomized, so with the option
         // off they are neither replaced nor spawned.
-        if (Plugin.LaOptiona.KeyItemRandom.Value)
+        if (Plugin.Options.KeyItemRandom.Value)
         {
             Randoms.AddRange([AbstractPhysicalObject.AbstractObjectType.NSHSwarmer]);
             if (ModManager.MSC)
@@ -123,7 +123,7 @@ public class Hooks
             c.Emit(OpCodes.Ldarg_0);
             c.EmitDelegate<Func<AbstractPhysicalObject, MoreSlugcats.MSCRoomSpecificScript.DS_RIVSTARTcutscene, AbstractPhysicalObject>>((orig, self) =>
             {
-                if (Plugin.LaOptiona.KeyItemRandom.Value)
+                if (Plugin.Options.KeyItemRandom.Value)
                 {
                     orig = GetCorrectAPO(RandomItemType(false), self.room.world, orig.pos);
                 }
@@ -150,7 +150,7 @@ public class Hooks
             c.Emit(OpCodes.Ldarg_0);
             c.EmitDelegate<Func<AbstractPhysicalObject, HardmodeStart, AbstractPhysicalObject>>((orig, self) =>
             {
-                if (Plugin.LaOptiona.KeyItemRandom.Value)
+                if (Plugin.Options.KeyItemRandom.Value)
                 {
                     orig = GetCorrectAPO(RandomItemType(false), self.room.world, orig.pos);
                 }
@@ -186,7 +186,7 @@ public class Hooks
         room.abstractRoom.AddEntity(self.spear);
         itemRando.Add(self.spear.ID);
 
-        if (Plugin.LaOptiona.KeyItemRandom.Value)
+        if (Plugin.Options.KeyItemRandom.Value)
         {
             // The swarmer is removed and re-added together with its replacement, so the room never
             // holds both objects.
@@ -219,7 +219,7 @@ public class Hooks
                         // Shelter items are randomized only when ShelterProtection is true, so the
                         // option name reads inverted. Items that use a persistent tracker are left
                         // alone unless key items are randomized.
-                        if ((!self.abstractRoom.shelter || Plugin.LaOptiona.ShelterProtection.Value) && !(AbstractPhysicalObject.UsesAPersistantTracker(apo) && !Plugin.LaOptiona.KeyItemRandom.Value))
+                        if ((!self.abstractRoom.shelter || Plugin.Options.ShelterProtection.Value) && !(AbstractPhysicalObject.UsesAPersistantTracker(apo) && !Plugin.Options.KeyItemRandom.Value))
                         {
                             WorldCoordinate worldCoordinate = apo.pos;
                             apo.LoseAllStuckObjects();
@@ -303,10 +303,10 @@ public class Hooks
         {
             // Without key-item randomization or MSC the roll is 0..1, so halcyon and spearmaster
             // pearls only appear when the option and MSC are on.
-            switch (Random.Range(0, 4 - (Plugin.LaOptiona.KeyItemRandom.Value && ModManager.MSC ? 0 : 2)))
+            switch (Random.Range(0, 4 - (Plugin.Options.KeyItemRandom.Value && ModManager.MSC ? 0 : 2)))
             {
                 case 0:
-                    return new DataPearl.AbstractDataPearl(world, AbstractPhysicalObject.AbstractObjectType.DataPearl, null, position, world.game.GetNewID(), -1, -1, null, Plugin.LaOptiona.KeyItemRandom.Value ? new DataPearl.AbstractDataPearl.DataPearlType(RandomPearls[Random.Range(0, RandomPearls.Count)], false) : DataPearl.AbstractDataPearl.DataPearlType.Misc)
+                    return new DataPearl.AbstractDataPearl(world, AbstractPhysicalObject.AbstractObjectType.DataPearl, null, position, world.game.GetNewID(), -1, -1, null, Plugin.Options.KeyItemRandom.Value ? new DataPearl.AbstractDataPearl.DataPearlType(RandomPearls[Random.Range(0, RandomPearls.Count)], false) : DataPearl.AbstractDataPearl.DataPearlType.Misc)
                     {
 
 
@@ -412,7 +412,7 @@ public class Hooks
         {
             // If Randoms held no weapon, objs could empty out, and this index would then fail.
             type = objs[Random.Range(0, objs.Count)];
-            if (!IsWeapon(type) && (bias || Random.value < Plugin.LaOptiona.WeaponWeight.Value))
+            if (!IsWeapon(type) && (bias || Random.value < Plugin.Options.WeaponWeight.Value))
             {
                 objs.Remove(type);
                 continue;

@@ -19,11 +19,11 @@ public class Plugin : BaseUnityPlugin
     public static bool AppliedAlreadyDontDoItAgainPlease = false;
     internal static ManualLogSource logger;
 
-    public static RandoOptions LaOptiona;
+    public static RandoOptions Options;
 
     public void OnEnable()
     {
-        LaOptiona = new();
+        Options = new();
         logger = Logger;
         On.RainWorld.OnModsInit += OnModsInit;
 
@@ -52,7 +52,7 @@ public class Plugin : BaseUnityPlugin
         {
             AppliedAlreadyDontDoItAgainPlease = true;
 
-            MachineConnector.SetRegisteredOI("eldelix.itemrandomizer", LaOptiona);
+            MachineConnector.SetRegisteredOI("eldelix.itemrandomizer", Options);
 
             Hooks.Apply();
         }

@@ -28,9 +28,9 @@ static class Mod
     public static void Session(bool msc = false, bool keyItems = true, bool shelters = false, float weight = 0)
     {
         ModManager.MSC = msc;
-        Plugin.LaOptiona.KeyItemRandom.Value = keyItems;
-        Plugin.LaOptiona.ShelterProtection.Value = shelters;
-        Plugin.LaOptiona.WeaponWeight.Value = weight;
+        Plugin.Options.KeyItemRandom.Value = keyItems;
+        Plugin.Options.ShelterProtection.Value = shelters;
+        Plugin.Options.WeaponWeight.Value = weight;
         new GameSession(Game);
     }
 
@@ -49,7 +49,7 @@ public class ModTests
     {
         Mod.Session(keyItems: false);
         Mod.RainWorld.OnModsInit();
-        Assert.Same(Plugin.LaOptiona, MachineConnector.GetRegisteredOI("eldelix.itemrandomizer"));
+        Assert.Same(Plugin.Options, MachineConnector.GetRegisteredOI("eldelix.itemrandomizer"));
         // One hook on the start swaps the spear once.
         new HardmodeStart(Mod.Room());
         Assert.Single(Hooks.itemRando);
@@ -73,9 +73,9 @@ public class ModTests
         // Saved values reach the mod by key; the weapon weight is clamped into 0..1.
         options.config.configurables["KeyItemRandom"].ValueString = "false";
         options.config.configurables["WeaponWeight"].ValueString = "1.5";
-        Assert.Equal((false, 1f), (Plugin.LaOptiona.KeyItemRandom.Value, Plugin.LaOptiona.WeaponWeight.Value));
+        Assert.Equal((false, 1f), (Plugin.Options.KeyItemRandom.Value, Plugin.Options.WeaponWeight.Value));
         options.config.configurables["WeaponWeight"].ValueString = "-2";
-        Assert.Equal(0f, Plugin.LaOptiona.WeaponWeight.Value);
+        Assert.Equal(0f, Plugin.Options.WeaponWeight.Value);
     }
 
     [Fact]

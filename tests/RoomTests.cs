@@ -33,7 +33,7 @@ public class RoomTests
         Hooks.itemRando.Add(Items(replaced)[0].ID);
         // The last: a key item of the pool, after key items were turned off.
         Room[] rooms = [gate, loadedBefore, shelter, replaced, Mod.Room(ObjectType.SeedCob), Mod.Room(ObjectType.NSHSwarmer)];
-        Plugin.LaOptiona.KeyItemRandom.Value = false;
+        Plugin.Options.KeyItemRandom.Value = false;
         foreach (Room room in rooms)
         {
             AbstractPhysicalObject[] before = Items(room);
