@@ -216,10 +216,9 @@ public class Hooks
                     if (Randoms.Contains(apo.type))
                     {
                         if (itemRando.Contains(apo.ID)) { continue; }
-                        // Shelter items are randomized only when ShelterProtection is true, so the
-                        // option name reads inverted. Items that use a persistent tracker are left
-                        // alone unless key items are randomized.
-                        if ((!self.abstractRoom.shelter || Plugin.Options.ShelterProtection.Value) && !(AbstractPhysicalObject.UsesAPersistantTracker(apo) && !Plugin.Options.KeyItemRandom.Value))
+                        // Shelter items are randomized only when RandomizeShelters is true. Items that
+                        // use a persistent tracker are left alone unless key items are randomized.
+                        if ((!self.abstractRoom.shelter || Plugin.Options.RandomizeShelters.Value) && !(AbstractPhysicalObject.UsesAPersistantTracker(apo) && !Plugin.Options.KeyItemRandom.Value))
                         {
                             WorldCoordinate worldCoordinate = apo.pos;
                             apo.LoseAllStuckObjects();

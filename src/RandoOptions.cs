@@ -8,7 +8,7 @@ namespace ItemRandomizer;
 public class RandoOptions : OptionInterface
 {
     public readonly Configurable<float> WeaponWeight;
-    public readonly Configurable<bool> ShelterProtection;
+    public readonly Configurable<bool> RandomizeShelters;
     public readonly Configurable<bool> KeyItemRandom;
 
     UIelement[] optionse;
@@ -18,8 +18,8 @@ public class RandoOptions : OptionInterface
         // Accepted range is 0 to 1. The value is the chance that a drawn non-weapon gets discarded
         // and redrawn, so higher values mean more weapons.
         WeaponWeight = config.Bind("WeaponWeight", 0f, (ConfigAcceptableBase)new ConfigAcceptableRange<float>(0, 1));
-        // True means shelter items are randomized, despite the name.
-        ShelterProtection = config.Bind("ShelterProtection", false);
+        // True randomizes shelter items; saved settings keep this key.
+        RandomizeShelters = config.Bind("ShelterProtection", false);
         KeyItemRandom = config.Bind("KeyItemRandom", true);
     }
 
@@ -37,7 +37,7 @@ public class RandoOptions : OptionInterface
                 new OpUpdown(WeaponWeight, new UnityEngine.Vector2(10f, 480f), 100, 2)
                 { description = "Specifies how often weapons appear compared to other items" },
                 new OpLabel(10f, 440, "Randomize in shelters"),
-                new OpCheckBox(ShelterProtection, new UnityEngine.Vector2(10f, 400))
+                new OpCheckBox(RandomizeShelters, new UnityEngine.Vector2(10f, 400))
                 { description = "Whether to randomize items in shelters", },
                 new OpLabel(10f, 360, "Randomize key items"),
                 new OpCheckBox(KeyItemRandom, new UnityEngine.Vector2(10f, 320))

@@ -29,7 +29,7 @@ static class Mod
     {
         ModManager.MSC = msc;
         Plugin.Options.KeyItemRandom.Value = keyItems;
-        Plugin.Options.ShelterProtection.Value = shelters;
+        Plugin.Options.RandomizeShelters.Value = shelters;
         Plugin.Options.WeaponWeight.Value = weight;
         new GameSession(Game);
     }
@@ -67,7 +67,7 @@ public class ModTests
         OpTab tab = Assert.Single(options.Tabs);
         Assert.Equal("Config", tab.name);
         UIconfig[] bound = tab.items.OfType<UIconfig>().ToArray();
-        Assert.Equal([options.WeaponWeight, options.ShelterProtection, options.KeyItemRandom], bound.Select(e => e.cfg));
+        Assert.Equal([options.WeaponWeight, options.RandomizeShelters, options.KeyItemRandom], bound.Select(e => e.cfg));
         Assert.All(bound, e => Assert.NotEmpty(e.description));
         Assert.Equal(2, ((OpUpdown)bound[0]).decimalNum);
         // Saved values reach the mod by key; the weapon weight is clamped into 0..1.
