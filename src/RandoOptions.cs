@@ -17,7 +17,7 @@ public class RandoOptions : OptionInterface
     {
         // Accepted range is 0 to 1. The value is the chance that a drawn non-weapon gets discarded
         // and redrawn, so higher values mean more weapons.
-        WeaponWeight = config.Bind("WeaponWeight", 0f, (ConfigAcceptableBase)new ConfigAcceptableRange<float>(0, 1));
+        WeaponWeight = config.Bind("WeaponWeight", 0f, new ConfigAcceptableRange<float>(0, 1));
         // True randomizes shelter items; saved settings keep this key.
         RandomizeShelters = config.Bind("ShelterProtection", false);
         KeyItemRandom = config.Bind("KeyItemRandom", true);
