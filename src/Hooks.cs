@@ -207,11 +207,11 @@ public class Hooks
         if (wasFirstTimeRealized && self.game != null && !self.abstractRoom.gate)
         {
             List<AbstractPhysicalObject> toRemove = new List<AbstractPhysicalObject>();
-            List<AbstractPhysicalObject> toReplacements = new();
+            List<AbstractPhysicalObject> replacements = new();
 
-            foreach (AbstractWorldEntity abstractWorldEntitity in self.abstractRoom.entities)
+            foreach (AbstractWorldEntity entity in self.abstractRoom.entities)
             {
-                if (abstractWorldEntitity is AbstractPhysicalObject apo)
+                if (entity is AbstractPhysicalObject apo)
                 {
                     if (Randoms.Contains(apo.type))
                     {
@@ -230,7 +230,7 @@ public class Hooks
 
                             AbstractPhysicalObject replacement = GetCorrectAPO(item, self.world, worldCoordinate);
 
-                            toReplacements.Add(replacement);
+                            replacements.Add(replacement);
                             itemRando.Add(replacement.ID);
                         }
                     }
@@ -240,7 +240,7 @@ public class Hooks
             // Removal and addition wait until after the loop, because changing entities while the
             // foreach enumerates it would throw.
             self.abstractRoom.entities.RemoveAll(x => x is AbstractPhysicalObject apo && toRemove.Contains(apo));
-            self.abstractRoom.entities.AddRange(toReplacements);
+            self.abstractRoom.entities.AddRange(replacements);
         }
     }
 

@@ -11,7 +11,7 @@ public class RandoOptions : OptionInterface
     public readonly Configurable<bool> RandomizeShelters;
     public readonly Configurable<bool> KeyItemRandom;
 
-    UIelement[] optionse;
+    UIelement[] elements;
 
     public RandoOptions()
     {
@@ -30,7 +30,7 @@ public class RandoOptions : OptionInterface
         OpTab tab = new(this, "Config");
         Tabs = [tab];
 
-        optionse =
+        elements =
             [
                 new OpLabel(10f, 550f, "Rando Config", bigText: true),
                 new OpLabel(10f, 520f, "Weapon bias"),
@@ -44,6 +44,6 @@ public class RandoOptions : OptionInterface
                 { description = "Whether to randomize key items, such as the green neuron, or spearmaster's pearl" }
             ];
 
-        tab.AddItems(optionse);
+        tab.AddItems(elements);
     }
 }
