@@ -47,7 +47,7 @@ Console.WriteLine($"Hunter-style start: spear {Item(start.spear)}, neuron {Item(
 new MoreSlugcats.MSCRoomSpecificScript.DS_RIVSTARTcutscene(startRoom).Update(false);
 Console.WriteLine($"Cutscene start: stomach {Item(game.player.objectInStomach)}");
 new SaveState().SessionEnded(game, true, false);
-Console.WriteLine($"Session ended: {Hooks.itemRando.Count} replacements still tracked");
+Console.WriteLine($"Session ended: {Hooks.placedIDs.Count} replacements still tracked");
 
 static string Item(AbstractPhysicalObject o) => $"{o.type} ({o.GetType().Name})";
 static string Items(AbstractRoom room) => string.Join(", ", room.entities.Cast<AbstractPhysicalObject>().Select(Item));

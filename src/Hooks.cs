@@ -14,7 +14,7 @@ public class Hooks
     /// IDs of objects this mod has already placed, so a later room load never re-randomizes its own
     /// replacements. Cleared when a session starts or ends.
     /// </summary>
-    public static List<EntityID> itemRando = new();
+    public static List<EntityID> placedIDs = new();
 
     /// <summary>
     /// Pool of item types eligible both to be replaced and to be chosen as a replacement; a type
@@ -107,7 +107,7 @@ public class Hooks
     public static void GameSession_ctor(On.GameSession.orig_ctor orig, GameSession self, RainWorldGame game)
     {
         orig(self, game);
-        itemRando.Clear();
+        placedIDs.Clear();
         FillRandomsList();
     }
 
@@ -169,7 +169,7 @@ public class Hooks
     public static void SaveState_SessionEnded(On.SaveState.orig_SessionEnded orig, SaveState self, RainWorldGame game, bool survived, bool newMalnourished)
     {
         orig(self, game, survived, newMalnourished);
-        itemRando.Clear();
+        placedIDs.Clear();
     }
 
 
@@ -184,7 +184,7 @@ public class Hooks
         room.abstractRoom.RemoveEntity(self.spear);
         self.spear = GetCorrectAPO(AbstractPhysicalObject.AbstractObjectType.Spear, room.world, self.spear.pos) as AbstractSpear;
         room.abstractRoom.AddEntity(self.spear);
-        itemRando.Add(self.spear.ID);
+        placedIDs.Add(self.spear.ID);
 
         if (Plugin.Options.KeyItemRandom.Value)
         {
@@ -192,7 +192,7 @@ public class Hooks
             // holds both objects.
             room.abstractRoom.RemoveEntity(self.nshSwarmer);
             self.nshSwarmer = GetCorrectAPO(RandomItemType(false), room.world, self.nshSwarmer.pos);
-            itemRando.Add(self.nshSwarmer.ID);
+            placedIDs.Add(self.nshSwarmer.ID);
             room.abstractRoom.AddEntity(self.nshSwarmer);
         }
     }
@@ -215,7 +215,7 @@ public class Hooks
                 {
                     if (Randoms.Contains(apo.type))
                     {
-                        if (itemRando.Contains(apo.ID)) { continue; }
+                        if (placedIDs.Contains(apo.ID)) { continue; }
                         // Shelter items are randomized only when RandomizeShelters is true. Items that
                         // use a persistent tracker are left alone unless key items are randomized.
                         if ((!self.abstractRoom.shelter || Plugin.Options.RandomizeShelters.Value) && !(AbstractPhysicalObject.UsesAPersistantTracker(apo) && !Plugin.Options.KeyItemRandom.Value))
@@ -231,7 +231,7 @@ public class Hooks
                             AbstractPhysicalObject replacement = GetCorrectAPO(item, self.world, worldCoordinate);
 
                             replacements.Add(replacement);
-                            itemRando.Add(replacement.ID);
+                            placedIDs.Add(replacement.ID);
                         }
                     }
                 }

@@ -52,7 +52,7 @@ public class ModTests
         Assert.Same(Plugin.Options, MachineConnector.GetRegisteredOI("eldelix.itemrandomizer"));
         // One hook on the start swaps the spear once.
         new HardmodeStart(Mod.Room());
-        Assert.Single(Hooks.itemRando);
+        Assert.Single(Hooks.placedIDs);
         Hooks.Randoms.Clear();
         Mod.RainWorld.PostModsInit();
         Assert.NotEmpty(Hooks.Randoms);
@@ -82,12 +82,12 @@ public class ModTests
     public void SessionsClearTracking()
     {
         Mod.Session();
-        Hooks.itemRando.Add(Mod.Game.GetNewID());
+        Hooks.placedIDs.Add(Mod.Game.GetNewID());
         new GameSession(Mod.Game);
-        Assert.Empty(Hooks.itemRando);
-        Hooks.itemRando.Add(Mod.Game.GetNewID());
+        Assert.Empty(Hooks.placedIDs);
+        Hooks.placedIDs.Add(Mod.Game.GetNewID());
         new SaveState().SessionEnded(Mod.Game, true, false);
-        Assert.Empty(Hooks.itemRando);
+        Assert.Empty(Hooks.placedIDs);
     }
 
     [Theory]
@@ -118,7 +118,7 @@ public class ModTests
         Room room = Mod.Room();
         HardmodeStart start = new(room);
         Assert.Equal([start.spear, start.nshSwarmer], room.abstractRoom.entities.OrderBy(e => e != start.spear));
-        Assert.Equal((true, keyItems), (Hooks.itemRando.Contains(start.spear.ID), Hooks.itemRando.Contains(start.nshSwarmer.ID)));
+        Assert.Equal((true, keyItems), (Hooks.placedIDs.Contains(start.spear.ID), Hooks.placedIDs.Contains(start.nshSwarmer.ID)));
         int next = Mod.Game.GetNewID().number;
         start.SinglePlayerUpdate();
         AssertStomachSwapped(keyItems, next);

@@ -19,7 +19,7 @@ public class RoomTests
         room.Loaded();
         Assert.All(before, o => Assert.True(o.slatedForDeletion));
         Assert.Equal(before.Select(o => o.pos), Items(room).Select(o => o.pos));
-        Assert.All(Items(room), o => Assert.Contains(o.ID, Hooks.itemRando));
+        Assert.All(Items(room), o => Assert.Contains(o.ID, Hooks.placedIDs));
     }
 
     [Fact]
@@ -30,7 +30,7 @@ public class RoomTests
         gate.abstractRoom.gate = true;
         loadedBefore.abstractRoom.firstTimeRealized = false;
         shelter.abstractRoom.shelter = true;
-        Hooks.itemRando.Add(Items(replaced)[0].ID);
+        Hooks.placedIDs.Add(Items(replaced)[0].ID);
         // The last: a key item of the pool, after key items were turned off.
         Room[] rooms = [gate, loadedBefore, shelter, replaced, Mod.Room(ObjectType.SeedCob), Mod.Room(ObjectType.NSHSwarmer)];
         Plugin.Options.KeyItemRandom.Value = false;
